@@ -1,0 +1,52 @@
+using System;
+namespace MDCAdminTool {
+	/// <summary>
+	/// Marked serializable so whole stat snapshots can be serialized; every field is a plain long,
+	/// so a new field must also be serializable.
+	/// </summary>
+	[Serializable]
+	public class CacheStats {
+		long _itemCount;
+		public long ItemCount {
+			get { return _itemCount; }
+			set { _itemCount = value; }
+		}
+
+		long _missCount;
+		public long MissCount {
+			get { return _missCount; }
+			set { _missCount = value; }
+		}
+
+		long _namedCacheCount;
+		public long NamedCacheCount {
+			get { return _namedCacheCount; }
+			set { _namedCacheCount = value; }
+		}
+
+		long _regionCount;
+		public long RegionCount {
+			get { return _regionCount; }
+			set { _regionCount = value; }
+		}
+
+		long _requestCount;
+		public long RequestCount {
+			get { return _requestCount; }
+			set { _requestCount = value; }
+		}
+
+		long _size;
+		public long Size {
+			get { return _size; }
+			set { _size = value; }
+		}
+	}
+
+	/// <summary>
+	/// Adds nothing yet; it exists so host-level stats are a distinct type.
+	/// </summary>
+	[Serializable]
+	public class HostCacheStats : CacheStats {
+	}
+}

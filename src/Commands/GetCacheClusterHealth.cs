@@ -1,0 +1,64 @@
+namespace MDCAdminTool.Commands
+{
+    using System.Windows.Input;
+    using MDCAdminTool.Controls;
+    using Microsoft.ApplicationServer.Caching.AdminApi;
+
+    public class GetCacheClusterHealth : MDCAdminTool.AsyncCommandBindingBase
+    {
+        #region Constructors and Destructor
+
+        public GetCacheClusterHealth( )
+        {
+            this.Command = System.Windows.Application.Current.Resources["GetCacheClusterHealth"] as ICommand;
+        }
+
+        #endregion Constructors and Destructor
+
+        #region Protected Methods
+
+        /// <summary>
+        /// Runs through the async binding base; accepts a cluster or a group node that carries its
+        /// cluster.
+        /// </summary>
+        protected override void OnExecuted( object sender, ExecutedRoutedEventArgs e )
+        {
+            CacheCluster cluster = e.Parameter as CacheCluster;
+            if( cluster == null )
+            {
+                GroupBase rGB = e.Parameter as GroupBase;
+                if( rGB != null )
+                {
+                    cluster = rGB.Cluster;
+                }
+                else
+                {
+                    // Parameters of any other type are ignored.
+                    return;
+                }
+            }
+
+            // The cluster is selected before querying, so the health request goes to this cluster;
+            // a group with no cluster would fail here on null.
+            cluster.UseCacheCluster();
+
+            cluster.GetHealthStatus();
+        }
+
+        protected override void OnCanExecute( object sender, CanExecuteRoutedEventArgs e )
+        {
+            ICacheCommand ICC = e.Parameter as ICacheCommand;
+            if( ICC != null )
+            {
+                // Enabled only for auto or manual start statuses; otherwise CanExecute stays
+                // false.
+                if( ICC.Status == ServiceStatus.AutoStart || ICC.Status == ServiceStatus.ManualStart )
+                {
+                    e.CanExecute = true;
+                }
+            }
+        }
+
+        #endregion Protected Methods
+    }
+}
