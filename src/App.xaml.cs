@@ -37,8 +37,8 @@ namespace MDCAdminTool {
 			get { return Current.Properties["TabControl"] as TabControl; }
 			set { Current.Properties["TabControl"] = value; }
 		}
-		public static AsyncProgressBar ProgressBar {
-			get { return Current.Properties["PowerShellProgressBar"] as AsyncProgressBar; }
+		public static PowerShellProgressBar ProgressBar {
+			get { return Current.Properties["PowerShellProgressBar"] as PowerShellProgressBar; }
 			set { Current.Properties["PowerShellProgressBar"] = value; }
 		}
 		public static DataTemplate CacheClusterContentTemplate {

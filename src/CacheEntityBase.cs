@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.ComponentModel;
 
-using Mirodor.CacheBase;
 using Mirodor.Client;
 
 namespace MDCAdminTool

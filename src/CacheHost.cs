@@ -5,6 +5,7 @@ using System.Linq;
 using System.Management.Automation;
 using Microsoft.Data.Caching.AdminApi;
 using Microsoft.Data.Caching.Commands;
+using MDCAdminTool.Classes;
 
 namespace MDCAdminTool
 {
@@ -258,7 +259,7 @@ namespace MDCAdminTool
 
         public void AddCacheName(string cacheName, bool isHighAvailability, bool notificationsEnabled, Eviction eviction, int Ttl, bool notExpirable)
         {
-            MdcCache cache = new MdcCache(this, cacheName, notificationsEnabled, isHighAvailability, eviction, Ttl, notExpirable);
+            MdcCache cache = new MdcCache(this, cacheName, notificationsEnabled, isHighAvailability, eviction, Ttl, !notExpirable);
             Add(cache);
         }
 
@@ -369,7 +370,7 @@ namespace MDCAdminTool
                 { "Secondaries",cache.IsHighAvailability?1:0},
                 { "NotificationsEnabled",cache.NotificationsEnabled},
                 { "Eviction",cache.Eviction},
-                { "TTL ",cache.TTL},
+                { "TTL",cache.TTL},
                 { "NotExpirable",cache.NotExpirable}
             };
         }

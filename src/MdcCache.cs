@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Management.Automation;
 
 using Microsoft.Data.Caching.Commands;
+using MDCAdminTool.Classes;
 
 namespace MDCAdminTool
 {

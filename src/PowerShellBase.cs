@@ -12,7 +12,6 @@ using System.Windows.Controls;
 
 using System.Diagnostics;
 
-using Mirodor.Common.Log;
 namespace MDCAdminTool
 {
     /// <summary>

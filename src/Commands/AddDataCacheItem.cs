@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Mirodor.Client;
 namespace MDCAdminTool.Commands {
 	public class AddDataCacheItem : CommandBinding {
 		public AddDataCacheItem() {
@@ -19,7 +20,7 @@ namespace MDCAdminTool.Commands {
 			}
 			if (cache != null) {
 				try {
-					var addDataCacheItemWin = new Controls.AddDataCacheItemWin();
+					var addDataCacheItemWin = new Controls.AddDataCacheItem();
 					addDataCacheItemWin.ShowDialog();
 					if (addDataCacheItemWin.IsSave) {
 						string key = addDataCacheItemWin.Key;

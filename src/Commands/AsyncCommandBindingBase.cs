@@ -12,7 +12,7 @@ namespace MDCAdminTool.Commands
     public abstract class AsyncCommandBindingBase : CommandBinding
     {
         BackgroundWorker bw;
-        AsyncProgressBar prg;
+        PowerShellProgressBar prg;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AsyncCommandBindingBase"/> class.
@@ -26,7 +26,7 @@ namespace MDCAdminTool.Commands
             bw.RunWorkerCompleted += bw_RunWorkerCompleted;
             // Null until the shared progress bar is registered in application properties;
             // OnCoreExecuted retries the lookup.
-            prg = Application.Current.Properties["PowerShellProgressBar"] as AsyncProgressBar;
+            prg = Application.Current.Properties["PowerShellProgressBar"] as PowerShellProgressBar;
             this.CanExecute += OnCanExecute;
             this.Executed += OnCoreExecuted;
         }
@@ -80,7 +80,7 @@ namespace MDCAdminTool.Commands
             // RunWorkerAsync would throw InvalidOperationException if called now.
             if (bw.IsBusy) return;//Already running
             bw.RunWorkerAsync(e);
-            if (prg == null) prg = Application.Current.Properties["PowerShellProgressBar"] as AsyncProgressBar;
+            if (prg == null) prg = Application.Current.Properties["PowerShellProgressBar"] as PowerShellProgressBar;
             if (prg != null) prg.Start();
         }
         #endregion

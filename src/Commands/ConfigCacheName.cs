@@ -2,7 +2,6 @@ namespace MDCAdminTool.Commands
 {
     using System;
     using System.Windows.Input;
-    using CacheBaseLibrary;
     using System.Windows;
 
     public class ConfigCacheName : CommandBinding

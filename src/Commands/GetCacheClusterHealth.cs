@@ -2,9 +2,9 @@ namespace MDCAdminTool.Commands
 {
     using System.Windows.Input;
     using MDCAdminTool.Controls;
-    using Microsoft.ApplicationServer.Caching.AdminApi;
+    using Microsoft.Data.Caching.AdminApi;
 
-    public class GetCacheClusterHealth : MDCAdminTool.AsyncCommandBindingBase
+    public class GetCacheClusterHealth : AsyncCommandBindingBase
     {
         #region Constructors and Destructor
 

@@ -4,7 +4,7 @@ namespace MDCAdminTool.Commands
 {
     using System.Windows.Input;
     using MDCAdminTool.Controls;
-    using Microsoft.ApplicationServer.Caching.AdminApi;    
+    using Microsoft.Data.Caching.AdminApi;    
 
     /// <summary>
     /// Opens the cluster security settings in a new tab; offered only while the cluster service is

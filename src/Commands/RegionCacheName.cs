@@ -1,4 +1,3 @@
-using OpenCDS.CacheAdminLibrary;
 using System.Windows;
 using System.Windows.Input;
 

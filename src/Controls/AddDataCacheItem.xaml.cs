@@ -3,8 +3,8 @@ namespace MDCAdminTool.Controls
     using System.Windows;
     using System.Windows.Controls;
     using MDCAdminTool.Controls.Data_Cache.ViewModels;
-    using Microsoft.ApplicationServer.Caching;
-    using Microsoft.ApplicationServer.Caching.AdminApi;
+    using Microsoft.Data.Caching;
+    using Microsoft.Data.Caching.AdminApi;
 
     public partial class AddDataCacheItem : Window
     {

@@ -2,8 +2,8 @@ namespace MDCAdminTool.Controls
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Microsoft.ApplicationServer.Caching;
-    using Microsoft.ApplicationServer.Caching.AdminApi;
+    using Microsoft.Data.Caching;
+    using Microsoft.Data.Caching.AdminApi;
     using MDCAdminTool.Controls.Data_Cache.ViewModels;
 
     /// <summary>
