@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MDCAdminTool.Controls;
@@ -98,5 +99,84 @@ namespace MDCAdminTool {
 		public static void ActionOnUIThread(Action action) {
 			Current.Dispatcher.Invoke(action);
 		}
+
+		#region Content template handlers
+		/// <summary>
+		/// Runs the action on the entity of the clicked button (its DataContext, the tab's
+		/// content). Failures go to the output list so a button never takes the program down.
+		/// </summary>
+		static void OnEntity<T>(object sender, Action<T> action) where T : class {
+			var entity = ((FrameworkElement)sender).DataContext as T;
+			if (entity == null) return;
+			try {
+				action(entity);
+			}
+			catch (Exception exc) {
+				if (Output != null) Output.Items.Add(new ErrorMessage { Message = exc.Message });
+			}
+		}
+
+		void ClusterStart_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheCluster>(sender, cluster => cluster.Start());
+		}
+		void ClusterStop_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheCluster>(sender, cluster => cluster.Stop());
+		}
+
+		void HostSave_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheHost>(sender, host => host.SaveConfig());
+		}
+		void HostStart_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheHost>(sender, host => host.Start());
+		}
+		void HostStop_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheHost>(sender, host => host.Stop());
+		}
+		void HostRestart_Click(object sender, RoutedEventArgs e) {
+			// Through a CacheHost reference, so the host's own Restart runs.
+			OnEntity<CacheHost>(sender, host => host.Restart());
+		}
+		void HostStatistics_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheHost>(sender, host => host.LoadStatistics());
+		}
+		void HostNewCache_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheHost>(sender, host => {
+				var win = new Controls.NewCacheNameWin() { Owner = Current.MainWindow };
+				win.ShowDialog();
+				// Closing the dialog without Create leaves CacheName empty.
+				if (!String.IsNullOrEmpty(win.CacheName))
+					host.AddCacheName(win.CacheName, win.IsHighAvailability, win.NotificationsEnabled, win.Eviction, win.TTL, win.NotExpirable);
+				win.Close();
+			});
+		}
+
+		void CacheSave_Click(object sender, RoutedEventArgs e) {
+			OnEntity<MdcCache>(sender, cache => cache.SaveConfig());
+		}
+		void CacheStatistics_Click(object sender, RoutedEventArgs e) {
+			OnEntity<MdcCache>(sender, cache => cache.LoadStatistics());
+		}
+		/// <summary>
+		/// The region's name box and eviction box sit in the button's own panel.
+		/// </summary>
+		void CacheAddRegion_Click(object sender, RoutedEventArgs e) {
+			OnEntity<MdcCache>(sender, cache => {
+				var panel = ((FrameworkElement)sender).Parent as Panel;
+				if (panel == null) return;
+				var tbName = panel.Children.OfType<TextBox>().FirstOrDefault();
+				var cbEviction = panel.Children.OfType<CheckBox>().FirstOrDefault();
+				if (tbName == null || String.IsNullOrWhiteSpace(tbName.Text)) return;
+				cache.AddRegion(tbName.Text.Trim(), cbEviction != null && cbEviction.IsChecked == true);
+				tbName.Clear();
+			});
+		}
+		void CacheRemove_Click(object sender, RoutedEventArgs e) {
+			OnEntity<MdcCache>(sender, cache => cache.Parent.Remove(cache));
+		}
+
+		void RegionRemove_Click(object sender, RoutedEventArgs e) {
+			OnEntity<CacheRegion>(sender, region => ((MdcCache)region.Parent).Remove(region));
+		}
+		#endregion
 	}
 }

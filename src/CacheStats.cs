@@ -41,6 +41,11 @@ namespace MDCAdminTool {
 			get { return _size; }
 			set { _size = value; }
 		}
+
+		public override string ToString() {
+			return string.Format("{0}: {1} items, {2} regions, {3} requests, {4} misses, {5} bytes",
+				GetType().Name, ItemCount, RegionCount, RequestCount, MissCount, Size);
+		}
 	}
 
 	/// <summary>
@@ -48,5 +53,12 @@ namespace MDCAdminTool {
 	/// </summary>
 	[Serializable]
 	public class HostCacheStats : CacheStats {
+	}
+
+	/// <summary>
+	/// Statistics of one named cache.
+	/// </summary>
+	[Serializable]
+	public class NamedCacheStats : CacheStats {
 	}
 }

@@ -75,7 +75,7 @@ namespace MDCAdminTool
             set
             {
                 _NotExpirable = value;
-                OnPropertyChanged("IsExpirable");
+                OnPropertyChanged("NotExpirable");
             }
         }
 

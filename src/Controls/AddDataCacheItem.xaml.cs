@@ -8,6 +8,16 @@ namespace MDCAdminTool.Controls
 
     public partial class AddDataCacheItem : Window
     {
+        #region Public Properties
+        /// <summary>
+        /// True once Save was clicked; false when the window was closed any other way.
+        /// </summary>
+        public bool IsSave { get; set; }
+        public string Key { get; set; }
+        public string Value { get; set; }
+        public string Number { get; set; }
+        #endregion Public Properties
+
         #region Constructors and Destructor
         public AddDataCacheItem()
         {
@@ -31,5 +41,20 @@ namespace MDCAdminTool.Controls
         }
 
         #endregion Constructors and Destructor
+
+        #region Events
+        /// <summary>
+        /// Reads the three boxes and hides the window, which ends ShowDialog the way
+        /// NewCacheNameWin does; the caller reads the values and closes the window.
+        /// </summary>
+        private void btnSave_Click( object sender, RoutedEventArgs e )
+        {
+            this.Key = this.tbKey.Text;
+            this.Value = this.tbValue.Text;
+            this.Number = this.tbNumber.Text;
+            this.IsSave = true;
+            this.Hide();
+        }
+        #endregion Events
     }
 }

@@ -1,0 +1,190 @@
+// Stand-in for the cache client API: only the members MDCAdminTool calls. It works on the same
+// in-memory cluster as the admin snap-in stand-in, through the cluster currently in use.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Data.Caching.Commands;
+
+namespace Microsoft.Data.Caching
+{
+    public class DataCacheException : Exception
+    {
+        public DataCacheException(string message) : base(message) { }
+    }
+
+    public class DataCacheServerEndpoint
+    {
+        public DataCacheServerEndpoint(string hostName, int cachePort, string serviceName)
+        {
+            HostName = hostName;
+            CachePort = cachePort;
+            ServiceName = serviceName;
+        }
+
+        internal string HostName { get; private set; }
+
+        internal int CachePort { get; private set; }
+
+        internal string ServiceName { get; private set; }
+    }
+
+    public class DataCacheTag
+    {
+        private readonly string tag;
+
+        public DataCacheTag(string tag)
+        {
+            if (tag == null) throw new ArgumentNullException("tag");
+            this.tag = tag;
+        }
+
+        public override bool Equals(object obj)
+        {
+            DataCacheTag other = obj as DataCacheTag;
+            return other != null && other.tag == tag;
+        }
+
+        public override int GetHashCode() => tag.GetHashCode();
+
+        public override string ToString() => tag;
+    }
+
+    public class DataCacheFactory
+    {
+        private readonly DataCacheServerEndpoint[] servers;
+
+        public DataCacheFactory(DataCacheServerEndpoint[] servers)
+        {
+            this.servers = servers ?? new DataCacheServerEndpoint[0];
+        }
+
+        /// <summary>Needs one endpoint naming a running host of the current cluster, and the cache.</summary>
+        public DataCache GetCache(string cacheName)
+        {
+            lock (ClusterState.Sync)
+            {
+                ClusterState cluster = ClusterState.Current;
+                if (cluster == null) throw new DataCacheException("No cache cluster is in use.");
+
+                bool reachable = servers.Any(s => s != null && cluster.FindHost(s.HostName, s.CachePort) != null
+                    && cluster.FindHost(s.HostName, s.CachePort).IsUp);
+                if (!reachable)
+                {
+                    string names = string.Join(", ", servers.Where(s => s != null).Select(s => s.HostName + ":" + s.CachePort));
+                    throw new DataCacheException(string.Format("No running cache host could be reached at: {0}.",
+                        names.Length == 0 ? "(no server given)" : names));
+                }
+
+                CacheState cache = cluster.FindCache(cacheName);
+                if (cache == null) throw new DataCacheException(string.Format("The cache '{0}' does not exist.", cacheName));
+                return new DataCache(cluster, cache.Name);
+            }
+        }
+    }
+
+    /// <summary>A handle on one named cache. Every call counts as a request on the cache.</summary>
+    public class DataCache
+    {
+        private readonly ClusterState cluster;
+        private readonly string name;
+
+        internal DataCache(ClusterState cluster, string name)
+        {
+            this.cluster = cluster;
+            this.name = name;
+        }
+
+        /// <summary>Adds to the default region; an existing key throws.</summary>
+        public void Add(string key, object value)
+        {
+            CheckKey(key, "key");
+            if (value == null) throw new ArgumentNullException("value");
+            lock (ClusterState.Sync)
+            {
+                CacheState cache = Begin();
+                RegionState region = cache.DefaultRegion;
+                if (region.Items.ContainsKey(key))
+                {
+                    throw new DataCacheException(string.Format("The key '{0}' already exists in cache '{1}'.", key, name));
+                }
+                cluster.Place(region);
+                region.Items.Add(key, new ItemState { Value = value });
+            }
+        }
+
+        /// <summary>Searches the default region; null (and a miss) when the key is absent.</summary>
+        public object Get(string key)
+        {
+            CheckKey(key, "key");
+            lock (ClusterState.Sync)
+            {
+                CacheState cache = Begin();
+                ItemState item;
+                if (cache.DefaultRegion.Items.TryGetValue(key, out item)) return item.Value;
+                cache.MissCount++;
+                return null;
+            }
+        }
+
+        /// <summary>False when the region exists already.</summary>
+        public bool CreateRegion(string region, bool evictionOn)
+        {
+            CheckKey(region, "region");
+            lock (ClusterState.Sync)
+            {
+                CacheState cache = Begin();
+                if (cache.FindRegion(region) != null) return false;
+                RegionState created = new RegionState { Name = region, EvictionOn = evictionOn };
+                cluster.Place(created);
+                cache.Regions.Add(created);
+                return true;
+            }
+        }
+
+        /// <summary>False when the region does not exist; its items go with it.</summary>
+        public bool RemoveRegion(string region)
+        {
+            CheckKey(region, "region");
+            lock (ClusterState.Sync)
+            {
+                CacheState cache = Begin();
+                return cache.Regions.Remove(cache.FindRegion(region));
+            }
+        }
+
+        /// <summary>The items of the region that carry the tag, as a snapshot.</summary>
+        public IEnumerable<KeyValuePair<string, object>> GetObjectsByTag(DataCacheTag tag, string region)
+        {
+            if (tag == null) throw new ArgumentNullException("tag");
+            CheckKey(region, "region");
+            lock (ClusterState.Sync)
+            {
+                CacheState cache = Begin();
+                RegionState found = cache.FindRegion(region);
+                if (found == null)
+                {
+                    throw new DataCacheException(string.Format("The region '{0}' does not exist in cache '{1}'.", region, name));
+                }
+                return found.Items
+                    .Where(i => i.Value.Tags.Contains(tag))
+                    .Select(i => new KeyValuePair<string, object>(i.Key, i.Value.Value))
+                    .ToList();
+            }
+        }
+
+        /// <summary>Call with the lock held: finds the cache, checks the cluster runs, counts the request.</summary>
+        private CacheState Begin()
+        {
+            CacheState cache = cluster.FindCache(name);
+            if (cache == null) throw new DataCacheException(string.Format("The cache '{0}' does not exist any more.", name));
+            if (!cluster.AnyHostUp) throw new DataCacheException("No cache host of the cluster is running.");
+            cache.RequestCount++;
+            return cache;
+        }
+
+        private static void CheckKey(string value, string parameter)
+        {
+            if (string.IsNullOrEmpty(value)) throw new ArgumentNullException(parameter);
+        }
+    }
+}

@@ -1,0 +1,108 @@
+// Stand-in for the result types of the cache admin snap-in: only the properties MDCAdminTool reads.
+using Microsoft.Data.Caching.AdminApi;
+
+namespace Microsoft.Data.Caching.Commands
+{
+    public class HostConfig
+    {
+        public string HostName { get; set; }
+        public int CachePort { get; set; }
+        public int ClusterPort { get; set; }
+        public long HighWatermark { get; set; }
+        public long LowWatermark { get; set; }
+        public bool IsQuorumHost { get; set; }
+        public string ServiceName { get; set; }
+        public long Size { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Host {0}:{1}: ClusterPort {2}, Size {3} MB, HighWatermark {4}%, LowWatermark {5}%, Quorum {6}, Service {7}",
+                HostName, CachePort, ClusterPort, Size, HighWatermark, LowWatermark, IsQuorumHost, ServiceName);
+        }
+    }
+
+    public class CacheConfig
+    {
+        public string CacheName { get; set; }
+        public string EvictionType { get; set; }
+        public bool IsExpirable { get; set; }
+        public bool NotificationsEnabled { get; set; }
+        public int Secondaries { get; set; }
+        public long TTL { get; set; }
+        public string Type { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Cache {0}: {1}, Eviction {2}, TTL {3}, Secondaries {4}, Expirable {5}, Notifications {6}",
+                CacheName, Type, EvictionType, TTL, Secondaries, IsExpirable, NotificationsEnabled);
+        }
+    }
+
+    public class HostCacheStats
+    {
+        public long ItemCount { get; set; }
+        public long MissCount { get; set; }
+        public long NamedCacheCount { get; set; }
+        public long RegionCount { get; set; }
+        public long RequestCount { get; set; }
+        public long Size { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Host statistics: {0} caches, {1} regions, {2} items, {3} bytes, {4} requests, {5} misses",
+                NamedCacheCount, RegionCount, ItemCount, Size, RequestCount, MissCount);
+        }
+    }
+
+    public class NamedCacheStats
+    {
+        public long ItemCount { get; set; }
+        public long MissCount { get; set; }
+        public long RegionCount { get; set; }
+        public long RequestCount { get; set; }
+        public long Size { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Cache statistics: {0} regions, {1} items, {2} bytes, {3} requests, {4} misses",
+                RegionCount, ItemCount, Size, RequestCount, MissCount);
+        }
+    }
+
+    public class RegionInfo
+    {
+        public string RegionName { get; set; }
+        public string Role { get; set; }
+        public int PortNo { get; set; }
+
+        public override string ToString() => string.Format("Region {0}: {1} on port {2}", RegionName, Role, PortNo);
+    }
+
+    /// <summary>One per host: what Get-CacheClusterHealth reports.</summary>
+    public class HostHealth
+    {
+        public string HostName { get; set; }
+        public int CachePort { get; set; }
+        public ServiceStatus Status { get; set; }
+        public int CacheCount { get; set; }     // caches the host serves (all of them while it runs)
+        public int RegionCount { get; set; }    // named regions it holds
+        public long ItemCount { get; set; }     // items it holds
+
+        public override string ToString()
+        {
+            return string.Format("Health {0}:{1} {2}: serves {3} caches, holds {4} regions and {5} items",
+                HostName, CachePort, Status, CacheCount, RegionCount, ItemCount);
+        }
+    }
+
+    public class ClusterSecurity
+    {
+        public string SecurityMode { get; set; }
+        public string ProtectionLevel { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Security: mode {0}, protection level {1}", SecurityMode, ProtectionLevel);
+        }
+    }
+}
