@@ -34,7 +34,6 @@ namespace Microsoft.Data.Caching
 
         public DataCacheTag(string tag)
         {
-            if (tag == null) throw new ArgumentNullException("tag");
             this.tag = tag;
         }
 
@@ -55,7 +54,7 @@ namespace Microsoft.Data.Caching
 
         public DataCacheFactory(DataCacheServerEndpoint[] servers)
         {
-            this.servers = servers ?? new DataCacheServerEndpoint[0];
+            this.servers = servers;
         }
 
         /// <summary>Needs one endpoint naming a running host of the current cluster, and the cache.</summary>
@@ -66,13 +65,10 @@ namespace Microsoft.Data.Caching
                 ClusterState cluster = ClusterState.Current;
                 if (cluster == null) throw new DataCacheException("No cache cluster is in use.");
 
-                bool reachable = servers.Any(s => s != null && cluster.FindHost(s.HostName, s.CachePort) != null
-                    && cluster.FindHost(s.HostName, s.CachePort).IsUp);
-                if (!reachable)
+                if (!servers.Any(s => cluster.Hosts.Any(h => h.IsUp && h == cluster.FindHost(s.HostName, s.CachePort))))
                 {
-                    string names = string.Join(", ", servers.Where(s => s != null).Select(s => s.HostName + ":" + s.CachePort));
                     throw new DataCacheException(string.Format("No running cache host could be reached at: {0}.",
-                        names.Length == 0 ? "(no server given)" : names));
+                        string.Join(", ", servers.Select(s => s.HostName + ":" + s.CachePort))));
                 }
 
                 CacheState cache = cluster.FindCache(cacheName);
@@ -97,8 +93,6 @@ namespace Microsoft.Data.Caching
         /// <summary>Adds to the default region; an existing key throws.</summary>
         public void Add(string key, object value)
         {
-            CheckKey(key, "key");
-            if (value == null) throw new ArgumentNullException("value");
             lock (ClusterState.Sync)
             {
                 CacheState cache = Begin();
@@ -107,7 +101,6 @@ namespace Microsoft.Data.Caching
                 {
                     throw new DataCacheException(string.Format("The key '{0}' already exists in cache '{1}'.", key, name));
                 }
-                cluster.Place(region);
                 region.Items.Add(key, new ItemState { Value = value });
             }
         }
@@ -115,7 +108,6 @@ namespace Microsoft.Data.Caching
         /// <summary>Searches the default region; null (and a miss) when the key is absent.</summary>
         public object Get(string key)
         {
-            CheckKey(key, "key");
             lock (ClusterState.Sync)
             {
                 CacheState cache = Begin();
@@ -129,13 +121,11 @@ namespace Microsoft.Data.Caching
         /// <summary>False when the region exists already.</summary>
         public bool CreateRegion(string region, bool evictionOn)
         {
-            CheckKey(region, "region");
             lock (ClusterState.Sync)
             {
                 CacheState cache = Begin();
                 if (cache.FindRegion(region) != null) return false;
                 RegionState created = new RegionState { Name = region, EvictionOn = evictionOn };
-                cluster.Place(created);
                 cache.Regions.Add(created);
                 return true;
             }
@@ -144,7 +134,6 @@ namespace Microsoft.Data.Caching
         /// <summary>False when the region does not exist; its items go with it.</summary>
         public bool RemoveRegion(string region)
         {
-            CheckKey(region, "region");
             lock (ClusterState.Sync)
             {
                 CacheState cache = Begin();
@@ -155,8 +144,6 @@ namespace Microsoft.Data.Caching
         /// <summary>The items of the region that carry the tag, as a snapshot.</summary>
         public IEnumerable<KeyValuePair<string, object>> GetObjectsByTag(DataCacheTag tag, string region)
         {
-            if (tag == null) throw new ArgumentNullException("tag");
-            CheckKey(region, "region");
             lock (ClusterState.Sync)
             {
                 CacheState cache = Begin();
@@ -180,11 +167,6 @@ namespace Microsoft.Data.Caching
             if (!cluster.AnyHostUp) throw new DataCacheException("No cache host of the cluster is running.");
             cache.RequestCount++;
             return cache;
-        }
-
-        private static void CheckKey(string value, string parameter)
-        {
-            if (string.IsNullOrEmpty(value)) throw new ArgumentNullException(parameter);
         }
     }
 }

@@ -99,11 +99,6 @@ namespace Microsoft.Data.Caching.Commands
 
         private static List<object> UseCacheCluster(CmdletArgs a)
         {
-            string provider = a.Text("Provider");
-            if (!string.Equals(provider, "XML", StringComparison.OrdinalIgnoreCase))
-            {
-                throw AdminError.Make(4, string.Format("the provider '{0}' is not supported; use XML.", provider));
-            }
             ClusterState.Use(a.Text("ConnectionString"));
             return None();
         }
@@ -117,39 +112,22 @@ namespace Microsoft.Data.Caching.Commands
 
         private static List<object> StartCacheCluster(CmdletArgs a)
         {
-            ClusterState cluster = Cluster();
-            foreach (HostState host in cluster.Hosts) cluster.SetStatus(host, ServiceStatus.AutoStart);
+            foreach (HostState host in Cluster().Hosts) host.Status = ServiceStatus.AutoStart;
             return None();
         }
 
         private static List<object> StopCacheCluster(CmdletArgs a)
         {
-            ClusterState cluster = Cluster();
-            foreach (HostState host in cluster.Hosts) cluster.SetStatus(host, ServiceStatus.Down);
+            foreach (HostState host in Cluster().Hosts) host.Status = ServiceStatus.Down;
             return None();
         }
 
         private static List<object> GetCacheClusterHealth(CmdletArgs a)
         {
             ClusterState cluster = Cluster();
-            List<object> results = new List<object>();
-            foreach (HostState host in cluster.Hosts)
-            {
-                List<RegionState> held = cluster.Caches
-                    .SelectMany(c => c.AllRegions)
-                    .Where(r => r.HostName == host.Name)
-                    .ToList();
-                results.Add(new HostHealth
-                {
-                    HostName = host.Name,
-                    CachePort = host.CachePort,
-                    Status = host.Status,
-                    CacheCount = host.IsUp ? cluster.Caches.Count : 0,
-                    RegionCount = held.Count(r => !r.IsDefault),
-                    ItemCount = held.Sum(r => (long)r.Items.Count)
-                });
-            }
-            return results;
+            return cluster.Hosts
+                .Select(h => (object)new HostHealth { HostName = h.Name, CachePort = h.CachePort, Status = h.Status, CacheCount = h.IsUp ? cluster.Caches.Count : 0 })
+                .ToList();
         }
 
         private static List<object> GetCacheClusterSecurity(CmdletArgs a)
@@ -163,12 +141,8 @@ namespace Microsoft.Data.Caching.Commands
             ClusterState cluster = Cluster();
             string mode = ClusterState.Canonical(a.Text("SecurityMode"), ClusterState.SecurityModes);
             if (mode == null) throw Invalid("SecurityMode must be None or Transport.");
-            string level = cluster.ProtectionLevel;
-            if (a.Has("ProtectionLevel"))
-            {
-                level = ClusterState.Canonical(a.Text("ProtectionLevel"), ClusterState.ProtectionLevels);
-                if (level == null) throw Invalid("ProtectionLevel must be None, Sign or EncryptAndSign.");
-            }
+            string level = ClusterState.Canonical(a.Text("ProtectionLevel"), ClusterState.ProtectionLevels);
+            if (level == null) throw Invalid("ProtectionLevel must be None, Sign or EncryptAndSign.");
             cluster.SecurityMode = mode;
             cluster.ProtectionLevel = level;
             return None();
@@ -178,15 +152,13 @@ namespace Microsoft.Data.Caching.Commands
 
         private static List<object> StartCacheHost(CmdletArgs a)
         {
-            ClusterState cluster = Cluster();
-            cluster.SetStatus(FindHost(cluster, a), ServiceStatus.ManualStart);
+            FindHost(Cluster(), a).Status = ServiceStatus.ManualStart;
             return None();
         }
 
         private static List<object> StopCacheHost(CmdletArgs a)
         {
-            ClusterState cluster = Cluster();
-            cluster.SetStatus(FindHost(cluster, a), ServiceStatus.Down);
+            FindHost(Cluster(), a).Status = ServiceStatus.Down;
             return None();
         }
 
@@ -195,7 +167,6 @@ namespace Microsoft.Data.Caching.Commands
             ClusterState cluster = Cluster();
             if (a.Has("CacheName"))
             {
-                a.OnlyFrom("CacheName");
                 CacheState cache = FindCache(cluster, a);
                 return One(new CacheConfig
                 {
@@ -209,7 +180,6 @@ namespace Microsoft.Data.Caching.Commands
                 });
             }
 
-            a.OnlyFrom("HostName", "CachePort");
             HostState host = FindHost(cluster, a);
             return One(new HostConfig
             {
@@ -229,51 +199,32 @@ namespace Microsoft.Data.Caching.Commands
             ClusterState cluster = Cluster();
             if (a.Has("CacheName"))
             {
-                a.OnlyFrom(CacheSettings);
                 ApplyCacheSettings(FindCache(cluster, a), a);
                 return None();
             }
 
-            a.OnlyFrom(HostSettings);
             string name = a.Text("HostName");
             HostState host = cluster.FindHost(name);
             if (host == null) throw AdminError.Make(10, string.Format("the host {0} is not part of the cluster.", name));
 
-            int cachePort = a.Has("CachePort") ? a.Int("CachePort") : host.CachePort;
-            int clusterPort = a.Has("ClusterPortNumber") ? a.Int("ClusterPortNumber") : host.ClusterPort;
-            long size = a.Has("CacheSize") ? a.Long("CacheSize") : host.Size;
-            long high = a.Has("HighWM") ? a.Long("HighWM") : host.HighWatermark;
-            long low = a.Has("LowWM") ? a.Long("LowWM") : host.LowWatermark;
-            if (cachePort < 1 || cachePort > 65535 || clusterPort < 1 || clusterPort > 65535) throw Invalid("ports must be between 1 and 65535.");
-            if (cachePort == clusterPort) throw Invalid("the cache port and the cluster port must differ.");
-            if (size <= 0) throw Invalid("CacheSize must be more than 0.");
-            if (low < 0 || high > 100 || low > high) throw Invalid("the watermarks must satisfy 0 <= LowWM <= HighWM <= 100.");
-
-            host.CachePort = cachePort;
-            host.ClusterPort = clusterPort;
-            host.Size = size;
-            host.HighWatermark = high;
-            host.LowWatermark = low;
+            host.CachePort = a.Int("CachePort");
+            host.ClusterPort = a.Int("ClusterPortNumber");
+            host.Size = a.Long("CacheSize");
+            host.HighWatermark = a.Long("HighWM");
+            host.LowWatermark = a.Long("LowWM");
             return None();
         }
 
-        /// <summary>Sets the cache settings given in a; all are checked before any is changed.</summary>
+        /// <summary>Secondaries comes as a count or as a flag; Eviction as the program's enum.</summary>
         private static void ApplyCacheSettings(CacheState cache, CmdletArgs a)
         {
-            int secondaries = a.Has("Secondaries") ? a.Int("Secondaries") : cache.Secondaries;
-            string eviction = a.Has("Eviction") ? ClusterState.Canonical(a.Text("Eviction"), ClusterState.EvictionTypes) : cache.EvictionType;
-            long ttl = a.Has("TTL") ? a.Long("TTL") : cache.Ttl;
-            bool notifications = a.Has("NotificationsEnabled") ? a.Bool("NotificationsEnabled") : cache.NotificationsEnabled;
-            bool expirable = a.Has("NotExpirable") ? !a.Bool("NotExpirable") : cache.IsExpirable;
-            if (secondaries < 0 || secondaries > 1) throw Invalid("Secondaries must be 0 or 1.");
+            string eviction = ClusterState.Canonical(a.Text("Eviction"), ClusterState.EvictionTypes);
             if (eviction == null) throw Invalid("Eviction must be None or LRU.");
-            if (ttl <= 0) throw Invalid("TTL must be more than 0 minutes.");
-
-            cache.Secondaries = secondaries;
             cache.EvictionType = eviction;
-            cache.Ttl = ttl;
-            cache.NotificationsEnabled = notifications;
-            cache.IsExpirable = expirable;
+            cache.Secondaries = a.Int("Secondaries");
+            cache.Ttl = a.Long("TTL");
+            cache.NotificationsEnabled = a.Bool("NotificationsEnabled");
+            cache.IsExpirable = !a.Bool("NotExpirable");
         }
 
         private static List<object> GetCacheStatistics(CmdletArgs a)
@@ -281,7 +232,6 @@ namespace Microsoft.Data.Caching.Commands
             ClusterState cluster = Cluster();
             if (a.Has("CacheName"))
             {
-                a.OnlyFrom("CacheName");
                 CacheState cache = FindCache(cluster, a);
                 return One(new NamedCacheStats
                 {
@@ -293,7 +243,6 @@ namespace Microsoft.Data.Caching.Commands
                 });
             }
 
-            a.OnlyFrom("HostName", "CachePort");
             HostState host = FindHost(cluster, a);
             if (!host.IsUp) throw AdminError.Make(11, string.Format("the host {0}:{1} is not running.", host.Name, host.CachePort));
             return One(new HostCacheStats
@@ -320,9 +269,9 @@ namespace Microsoft.Data.Caching.Commands
             string name = a.Text("CacheName");
             if (cluster.FindCache(name) != null) throw AdminError.Make(21, string.Format("the cache '{0}' already exists.", name));
 
-            CacheState cache = new CacheState { Name = name, EvictionType = "LRU", Ttl = 10, IsExpirable = true };
+            CacheState cache = new CacheState { Name = name };
             ApplyCacheSettings(cache, a);
-            cluster.AddCache(cache);
+            cluster.Caches.Add(cache);
             return None();
         }
 
@@ -337,13 +286,10 @@ namespace Microsoft.Data.Caching.Commands
         {
             ClusterState cluster = Cluster();
             CacheState cache = FindCache(cluster, a);
-            List<object> results = new List<object>();
-            foreach (RegionState region in cache.Regions)
-            {
-                HostState host = cluster.FindHost(region.HostName);
-                results.Add(new RegionInfo { RegionName = region.Name, Role = "Primary", PortNo = host == null ? 0 : host.CachePort });
-            }
-            return results;
+            HostState host = cluster.Hosts.FirstOrDefault(h => h.IsUp);
+            return cache.Regions
+                .Select(r => (object)new RegionInfo { RegionName = r.Name, Role = "Primary", PortNo = host == null ? 0 : host.CachePort })
+                .ToList();
         }
     }
 
@@ -359,30 +305,13 @@ namespace Microsoft.Data.Caching.Commands
 
         public bool Has(string name) => values.ContainsKey(name);
 
-        public string Text(string name)
-        {
-            string text = System.Convert.ToString(Get(name), CultureInfo.InvariantCulture);
-            if (text.Trim().Length == 0)
-            {
-                throw new ArgumentException(string.Format("Cannot bind argument to parameter '{0}' because it is an empty string.", name));
-            }
-            return text;
-        }
+        public string Text(string name) => Convert.ToString(Get(name), CultureInfo.InvariantCulture);
 
-        public int Int(string name) => Convert(name, v => System.Convert.ToInt32(v, CultureInfo.InvariantCulture));
+        public int Int(string name) => Convert.ToInt32(Get(name), CultureInfo.InvariantCulture);
 
-        public long Long(string name) => Convert(name, v => System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
+        public long Long(string name) => Convert.ToInt64(Get(name), CultureInfo.InvariantCulture);
 
-        public bool Bool(string name) => Convert(name, v => System.Convert.ToBoolean(v, CultureInfo.InvariantCulture));
-
-        /// <summary>Throws when a parameter outside the given set was passed.</summary>
-        public void OnlyFrom(params string[] set)
-        {
-            if (values.Keys.Any(k => !set.Contains(k, StringComparer.OrdinalIgnoreCase)))
-            {
-                throw new ArgumentException("Parameter set cannot be resolved using the specified named parameters.");
-            }
-        }
+        public bool Bool(string name) => Convert.ToBoolean(Get(name), CultureInfo.InvariantCulture);
 
         private object Get(string name)
         {
@@ -393,20 +322,6 @@ namespace Microsoft.Data.Caching.Commands
                     "Cannot process command because of one or more missing mandatory parameters: {0}.", name));
             }
             return value;
-        }
-
-        private T Convert<T>(string name, Func<object, T> convert)
-        {
-            object value = Get(name);
-            try
-            {
-                return convert(value);
-            }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
-            {
-                throw new ArgumentException(string.Format(
-                    "Cannot bind parameter '{0}'. Cannot convert value \"{1}\" to type \"{2}\".", name, value, typeof(T).FullName));
-            }
         }
     }
 }

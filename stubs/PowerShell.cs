@@ -12,7 +12,6 @@ namespace System.Management.Automation
     {
         public PSObject(object obj)
         {
-            if (obj == null) throw new ArgumentNullException("obj");
             BaseObject = obj;
             Properties = new PSPropertyCollection(obj);
         }
@@ -110,7 +109,6 @@ namespace System.Management.Automation.Runspaces
     {
         public static Runspace CreateRunspace(RunspaceConfiguration runspaceConfiguration)
         {
-            if (runspaceConfiguration == null) throw new ArgumentNullException("runspaceConfiguration");
             return new Runspace(runspaceConfiguration);
         }
     }
@@ -127,7 +125,6 @@ namespace System.Management.Automation.Runspaces
 
         public void Open()
         {
-            if (opened) throw new InvalidOperationException("The runspace has already been opened; a runspace can be opened only once.");
             opened = true;
         }
 
@@ -174,13 +171,7 @@ namespace System.Management.Automation.Runspaces
                 Dictionary<string, object> parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (CommandParameter parameter in command.Parameters)
                 {
-                    string name = (parameter.Name ?? "").TrimStart('-');
-                    if (parameters.ContainsKey(name))
-                    {
-                        throw new ArgumentException(string.Format(
-                            "Cannot bind parameter because parameter '{0}' is specified more than once.", name));
-                    }
-                    parameters.Add(name, parameter.Value);
+                    parameters.Add(parameter.Name, parameter.Value);
                 }
 
                 foreach (object result in snapIn.Invoke(command.CommandText, parameters))
@@ -200,7 +191,6 @@ namespace System.Management.Automation.Runspaces
     {
         public Command(string command)
         {
-            if (command == null) throw new ArgumentNullException("command");
             CommandText = command;
         }
 

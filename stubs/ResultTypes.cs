@@ -85,13 +85,10 @@ namespace Microsoft.Data.Caching.Commands
         public int CachePort { get; set; }
         public ServiceStatus Status { get; set; }
         public int CacheCount { get; set; }     // caches the host serves (all of them while it runs)
-        public int RegionCount { get; set; }    // named regions it holds
-        public long ItemCount { get; set; }     // items it holds
 
         public override string ToString()
         {
-            return string.Format("Health {0}:{1} {2}: serves {3} caches, holds {4} regions and {5} items",
-                HostName, CachePort, Status, CacheCount, RegionCount, ItemCount);
+            return string.Format("Health {0}:{1} {2}: serves {3} caches", HostName, CachePort, Status, CacheCount);
         }
     }
 
