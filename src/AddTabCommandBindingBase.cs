@@ -29,15 +29,10 @@ namespace MDCAdminTool
 
         /// <summary>
         /// Adds a tab with the given header and content and selects it. Must run on the tab
-        /// control's thread; does nothing without a tab control.
+        /// control's thread, after InitTabControl.
         /// </summary>
         protected void AddNewTab( object header, object content )
         {
-            if( this.TabControl == null && this.InitTabControl() == null )
-            {
-                return;
-            }
-
             TabItem tabItem = new TabItem() { Header = header, Content = content, };
             this.TabControl.Items.Add( tabItem );
             this.TabControl.SelectedItem = tabItem;
