@@ -65,7 +65,7 @@ namespace Microsoft.Data.Caching
                 ClusterState cluster = ClusterState.Current;
                 if (cluster == null) throw new DataCacheException("No cache cluster is in use.");
 
-                if (!servers.Any(s => cluster.Hosts.Any(h => h.IsUp && h == cluster.FindHost(s.HostName, s.CachePort))))
+                if (!servers.Select(s => cluster.FindHost(s.HostName, s.CachePort)).Any(h => h != null && h.IsUp))
                 {
                     throw new DataCacheException(string.Format("No running cache host could be reached at: {0}.",
                         string.Join(", ", servers.Select(s => s.HostName + ":" + s.CachePort))));
