@@ -132,8 +132,8 @@ namespace MDCAdminTool
         }
 
         /// <summary>
-        /// Cluster is set only after the chained constructor, so the UpdateStatus inside LoadConfig
-        /// fails there and is logged. Status comes from hostInfo instead.
+        /// Cluster is set only after the chained constructor, so LoadConfig there does not update
+        /// the status. Status comes from hostInfo instead.
         /// </summary>
         public CacheHost(HostInfo hostInfo, CacheCluster cluster)
             : this(hostInfo.HostName, hostInfo.PortNo)
@@ -162,7 +162,6 @@ namespace MDCAdminTool
                 LowhWm = (long)r["LowWatermark"].Value;
                 ServiceName = (string)r["ServiceName"].Value;
                 Size = (long)r["Size"].Value;
-                // Needs Cluster to be set.
                 UpdateStatus();
             }
             catch (System.Exception e)
@@ -348,10 +347,11 @@ namespace MDCAdminTool
         /// <summary>
         /// Reloads every host of the cluster to read one status. It matches by Name only. First
         /// throws InvalidOperationException when no host matches, and Start, Stop and SaveConfig do
-        /// not catch it.
+        /// not catch it. Does nothing while the host has no cluster.
         /// </summary>
         private void UpdateStatus()
         {
+            if (Cluster == null) return;
             Cluster.LoadCacheHosts();
             Status = (from cch in Cluster.Hosts
                       where cch.Name == Name

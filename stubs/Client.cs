@@ -7,9 +7,11 @@ using Microsoft.Data.Caching.Commands;
 
 namespace Microsoft.Data.Caching
 {
+    /// <summary>The message starts with an error code, as the admin snap-in's errors do.</summary>
     public class DataCacheException : Exception
     {
-        public DataCacheException(string message) : base(message) { }
+        internal DataCacheException(int errorCode, string text)
+            : base(string.Format("ErrorCode<ERRCClient{0:000}>:{1}", errorCode, text)) { }
     }
 
     public class DataCacheServerEndpoint
@@ -63,16 +65,16 @@ namespace Microsoft.Data.Caching
             lock (ClusterState.Sync)
             {
                 ClusterState cluster = ClusterState.Current;
-                if (cluster == null) throw new DataCacheException("No cache cluster is in use.");
+                if (cluster == null) throw new DataCacheException(1, "No cache cluster is in use.");
 
                 if (!servers.Select(s => cluster.FindHost(s.HostName, s.CachePort)).Any(h => h != null && h.IsUp))
                 {
-                    throw new DataCacheException(string.Format("No running cache host could be reached at: {0}.",
+                    throw new DataCacheException(2, string.Format("No running cache host could be reached at: {0}.",
                         string.Join(", ", servers.Select(s => s.HostName + ":" + s.CachePort))));
                 }
 
                 CacheState cache = cluster.FindCache(cacheName);
-                if (cache == null) throw new DataCacheException(string.Format("The cache '{0}' does not exist.", cacheName));
+                if (cache == null) throw new DataCacheException(3, string.Format("The cache '{0}' does not exist.", cacheName));
                 return new DataCache(cluster, cache.Name);
             }
         }
@@ -99,7 +101,7 @@ namespace Microsoft.Data.Caching
                 RegionState region = cache.DefaultRegion;
                 if (region.Items.ContainsKey(key))
                 {
-                    throw new DataCacheException(string.Format("The key '{0}' already exists in cache '{1}'.", key, name));
+                    throw new DataCacheException(4, string.Format("The key '{0}' already exists in cache '{1}'.", key, name));
                 }
                 region.Items.Add(key, new ItemState { Value = value });
             }
@@ -150,7 +152,7 @@ namespace Microsoft.Data.Caching
                 RegionState found = cache.FindRegion(region);
                 if (found == null)
                 {
-                    throw new DataCacheException(string.Format("The region '{0}' does not exist in cache '{1}'.", region, name));
+                    throw new DataCacheException(5, string.Format("The region '{0}' does not exist in cache '{1}'.", region, name));
                 }
                 return found.Items
                     .Where(i => i.Value.Tags.Contains(tag))
@@ -163,8 +165,8 @@ namespace Microsoft.Data.Caching
         private CacheState Begin()
         {
             CacheState cache = cluster.FindCache(name);
-            if (cache == null) throw new DataCacheException(string.Format("The cache '{0}' does not exist any more.", name));
-            if (!cluster.AnyHostUp) throw new DataCacheException("No cache host of the cluster is running.");
+            if (cache == null) throw new DataCacheException(6, string.Format("The cache '{0}' does not exist any more.", name));
+            if (!cluster.AnyHostUp) throw new DataCacheException(7, "No cache host of the cluster is running.");
             cache.RequestCount++;
             return cache;
         }

@@ -137,7 +137,7 @@ namespace Microsoft.Data.Caching.Commands
                 }
                 foreach (XElement e in root.Elements("caches").Elements("cache"))
                 {
-                    state.Caches.Add(new CacheState
+                    CacheState cache = new CacheState
                     {
                         Name = (string)e.Attribute("name"),
                         EvictionType = Canonical((string)e.Attribute("eviction"), EvictionTypes),
@@ -145,7 +145,21 @@ namespace Microsoft.Data.Caching.Commands
                         IsExpirable = (bool)e.Attribute("expirable"),
                         NotificationsEnabled = (bool)e.Attribute("notifications"),
                         Secondaries = (int)e.Attribute("secondaries")
-                    });
+                    };
+                    foreach (XElement r in e.Elements("region"))
+                    {
+                        RegionState region = new RegionState { Name = (string)r.Attribute("name") };
+                        foreach (XElement i in r.Elements("item"))
+                        {
+                            region.Items.Add((string)i.Attribute("key"), new ItemState
+                            {
+                                Value = (string)i.Attribute("value"),
+                                Tags = i.Elements("tag").Select(t => new DataCacheTag(t.Value)).ToList()
+                            });
+                        }
+                        cache.Regions.Add(region);
+                    }
+                    state.Caches.Add(cache);
                 }
                 return state;
             }

@@ -13,12 +13,6 @@ namespace Microsoft.Data.Caching.Commands
         public bool IsQuorumHost { get; set; }
         public string ServiceName { get; set; }
         public long Size { get; set; }
-
-        public override string ToString()
-        {
-            return string.Format("Host {0}:{1}: ClusterPort {2}, Size {3} MB, HighWatermark {4}%, LowWatermark {5}%, Quorum {6}, Service {7}",
-                HostName, CachePort, ClusterPort, Size, HighWatermark, LowWatermark, IsQuorumHost, ServiceName);
-        }
     }
 
     public class CacheConfig
@@ -30,12 +24,6 @@ namespace Microsoft.Data.Caching.Commands
         public int Secondaries { get; set; }
         public long TTL { get; set; }
         public string Type { get; set; }
-
-        public override string ToString()
-        {
-            return string.Format("Cache {0}: {1}, Eviction {2}, TTL {3}, Secondaries {4}, Expirable {5}, Notifications {6}",
-                CacheName, Type, EvictionType, TTL, Secondaries, IsExpirable, NotificationsEnabled);
-        }
     }
 
     public class HostCacheStats
@@ -46,12 +34,6 @@ namespace Microsoft.Data.Caching.Commands
         public long RegionCount { get; set; }
         public long RequestCount { get; set; }
         public long Size { get; set; }
-
-        public override string ToString()
-        {
-            return string.Format("Host statistics: {0} caches, {1} regions, {2} items, {3} bytes, {4} requests, {5} misses",
-                NamedCacheCount, RegionCount, ItemCount, Size, RequestCount, MissCount);
-        }
     }
 
     public class NamedCacheStats
@@ -61,12 +43,6 @@ namespace Microsoft.Data.Caching.Commands
         public long RegionCount { get; set; }
         public long RequestCount { get; set; }
         public long Size { get; set; }
-
-        public override string ToString()
-        {
-            return string.Format("Cache statistics: {0} regions, {1} items, {2} bytes, {3} requests, {4} misses",
-                RegionCount, ItemCount, Size, RequestCount, MissCount);
-        }
     }
 
     public class RegionInfo
