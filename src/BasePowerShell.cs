@@ -182,7 +182,7 @@ namespace MDCAdminTool
         {
             if (RunSpace != null)
             {
-                RunSpace.CloseAsync();
+                RunSpace.Dispose();
             }
             // Stops the finalizer from closing the runspace a second time.
             GC.SuppressFinalize(this);

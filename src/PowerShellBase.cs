@@ -186,13 +186,12 @@ namespace MDCAdminTool
         #region Public Method
 
         /// <summary>
-        /// CloseAsync returns without waiting for the runspace to close. This is also called from
-        /// the finalizer.
+        /// Closes and releases the runspace. This is also called from the finalizer.
         /// </summary>
         public void Dispose()
         {
             if (RunSpace != null)
-                RunSpace.CloseAsync();
+                RunSpace.Dispose();
 
             GC.SuppressFinalize(this);
         }

@@ -128,8 +128,7 @@ namespace System.Management.Automation.Runspaces
             opened = true;
         }
 
-        /// <summary>Nothing runs in the background here, so the close takes effect at once.</summary>
-        public void CloseAsync() { closed = true; }
+        public void Dispose() { closed = true; }
 
         public Pipeline CreatePipeline()
         {

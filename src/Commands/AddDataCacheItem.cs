@@ -19,8 +19,8 @@ namespace MDCAdminTool.Commands {
 				if (region != null) cache = region.Parent as MdcCache;
 			}
 			if (cache != null) {
+				var addDataCacheItemWin = new Controls.AddDataCacheItem();
 				try {
-					var addDataCacheItemWin = new Controls.AddDataCacheItem();
 					addDataCacheItemWin.ShowDialog();
 					if (addDataCacheItemWin.IsSave) {
 						string key = addDataCacheItemWin.Key;
@@ -33,8 +33,7 @@ namespace MDCAdminTool.Commands {
 								dataCache.Add(key, value);
 						}
 						else if (!String.IsNullOrEmpty(addDataCacheItemWin.Number)) {
-							// Non-numeric text throws here; the empty catch below swallows it and
-							// every other error without a message.
+							// Non-numeric text throws here; the catch below reports it in the output list.
 							int number = Convert.ToInt32(addDataCacheItemWin.Number);
 							var dataCache = CacheClientFactory.GetCache(cache);
 							if (dataCache != null)
@@ -43,11 +42,11 @@ namespace MDCAdminTool.Commands {
 								}
 						}
 					}
-					// Skipped when an exception is thrown, though the modal dialog has already
-					// returned by then.
-					addDataCacheItemWin.Close();
 				}
-				catch { }
+				catch (Exception exc) {
+					App.Output.Items.Add(new ErrorMessage { Message = exc.Message });
+				}
+				addDataCacheItemWin.Close();
 			}
 		}
 		protected void OnCanExecute(object sender, CanExecuteRoutedEventArgs e) {

@@ -53,11 +53,12 @@ namespace MDCAdminTool.Commands
         #region Private members
         /// <summary>
         /// Raised through the context captured when the worker started, normally the UI thread, so
-        /// the bar can be stopped here.
+        /// the bar can be stopped and an error from OnExecuted shown here.
         /// </summary>
         void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (prg != null) prg.Stop();
+            if (e.Error != null) App.Output.Items.Add(new ErrorMessage { Message = e.Error.Message });
         }
 
         /// <summary>

@@ -30,11 +30,13 @@ namespace MDCAdminTool.Commands
         /// <param name="e">The <see cref="System.ComponentModel.RunWorkerCompletedEventArgs"/> instance containing the event data.</param>
         private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // This still runs if OnExecuted throws (the exception goes to e.Error), so the bar
-            // always stops. It is raised on the thread that started the worker, normally the UI
-            // thread.
+            // This still runs if OnExecuted throws (the exception goes to e.Error, which is shown
+            // in the output list), so the bar always stops. It is raised on the thread that started
+            // the worker, normally the UI thread.
             if (prg != null)
                 prg.Stop();
+            if (e.Error != null)
+                App.Output.Items.Add(new ErrorMessage { Message = e.Error.Message });
         }
 
         /// <summary>

@@ -38,8 +38,13 @@ namespace MDCAdminTool.Commands
                 }
             }
 
-            // The cluster is selected before querying, so the health request goes to this cluster;
-            // a group with no cluster would fail here on null.
+            // A group may hold no cluster; that is ignored as well.
+            if( cluster == null )
+            {
+                return;
+            }
+
+            // The cluster is selected before querying, so the health request goes to this cluster.
             cluster.UseCacheCluster();
 
             cluster.GetHealthStatus();

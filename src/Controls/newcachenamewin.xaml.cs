@@ -34,17 +34,20 @@ namespace MDCAdminTool.Controls
             {
                 this.CacheName = this.tbName.Text;
                 this.IsHighAvailability = (bool)tbIsHighAvailability.SelectedItem;
-                // Convert.ToInt16 throws on non-numeric text or values outside -32768..32767; the
-                // empty catch then leaves TTL and the later properties at their earlier values.
+                // Convert.ToInt16 throws on non-numeric text or values outside -32768..32767.
                 this.TTL = Convert.ToInt16(this.tbTTL.Text);
                 // Inverts the Expirable choice, so its default of True gives NotExpirable false.
                 this.NotExpirable = !((bool)tbIsExpirable.SelectedItem);
                 this.Eviction = (Eviction)tbEviction.SelectedItem;
                 this.NotificationsEnabled = (bool)tbNotificationsEnabled.SelectedItem;
             }
-            catch{}
-            // Runs whether or not reading succeeded, so the caller sees whichever properties were
-            // set.
+            catch (Exception exc)
+            {
+                // The window stays open to correct the value; no name means closing it adds no cache.
+                this.CacheName = null;
+                App.Output.Items.Add(new ErrorMessage { Message = exc.Message });
+                return;
+            }
             this.Hide();
         }
 

@@ -26,7 +26,7 @@ namespace MDCAdminTool.Controls {
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
         {
-            if (progressBar1.Value > 100)
+            if (progressBar1.Value >= progressBar1.Maximum)
                 progressBar1.Value = 0;
             progressBar1.Value += 10;
         }
