@@ -15,7 +15,7 @@ namespace MDCAdminTool
 
         #endregion
 
-        #region Proerty
+        #region Property
 
         public CacheType Type
         {

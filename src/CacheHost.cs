@@ -28,7 +28,7 @@ namespace MDCAdminTool
         private int _CachePort;
         private int _ClusterPort;
         private long _HighWM;
-        private long _LowhWM;
+        private long _LowWM;
         private long _Size;
         private HostCacheStats _HostCacheStats;
 
@@ -78,10 +78,10 @@ namespace MDCAdminTool
             set { _HighWM = value; OnPropertyChanged("HighWm"); }
         }
 
-        public long LowhWm
+        public long LowWm
         {
-            get { return _LowhWM; }
-            set { _LowhWM = value; OnPropertyChanged("LowhWm"); }
+            get { return _LowWM; }
+            set { _LowWM = value; OnPropertyChanged("LowWm"); }
         }
 
         public long Size
@@ -159,7 +159,7 @@ namespace MDCAdminTool
                 HighWm = (long)r["HighWatermark"].Value;
                 Name = (string)r["HostName"].Value;
                 IsQuorumHost = (bool)r["IsQuorumHost"].Value;
-                LowhWm = (long)r["LowWatermark"].Value;
+                LowWm = (long)r["LowWatermark"].Value;
                 ServiceName = (string)r["ServiceName"].Value;
                 Size = (long)r["Size"].Value;
                 UpdateStatus();
@@ -182,7 +182,7 @@ namespace MDCAdminTool
                 {"ClusterPortNumber",this.ClusterPort},
                 {"CacheSize",this.Size},
                 {"HighWM",this.HighWm},
-                {"LowWM",this.LowhWm}
+                {"LowWM",this.LowWm}
             };
 
             Collection<PSObject> result = Invoke("Set-CacheConfig", commands);

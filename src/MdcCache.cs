@@ -333,16 +333,16 @@ namespace MDCAdminTool
         /// </summary>
         internal static Collection<NamedCacheStats> BuildNamedCacheStats(Collection<PSObject> r)
         {
-            Collection<NamedCacheStats> namedCashStats = new Collection<NamedCacheStats>();
+            Collection<NamedCacheStats> namedCacheStats = new Collection<NamedCacheStats>();
 
             if (r != null)
             {
                 foreach (PSObject o in r)
                 {
-                    namedCashStats.Add(ConvertPSObjectToNamedCacheStats(o));
+                    namedCacheStats.Add(ConvertPSObjectToNamedCacheStats(o));
                 }
             }
-            return namedCashStats;
+            return namedCacheStats;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace MDCAdminTool
 
         #endregion
 
-        #region Proerty
+        #region Property
 
         public string CommandName
         {

@@ -26,10 +26,10 @@ namespace MDCAdminTool.Commands
             CacheCluster cluster = e.Parameter as CacheCluster;
             if( cluster == null )
             {
-                GroupBase rGB = e.Parameter as GroupBase;
-                if( rGB != null )
+                GroupBase group = e.Parameter as GroupBase;
+                if( group != null )
                 {
-                    cluster = rGB.Cluster;
+                    cluster = group.Cluster;
                 }
                 else
                 {
@@ -52,12 +52,12 @@ namespace MDCAdminTool.Commands
 
         protected override void OnCanExecute( object sender, CanExecuteRoutedEventArgs e )
         {
-            ICacheCommand ICC = e.Parameter as ICacheCommand;
-            if( ICC != null )
+            ICacheCommand cacheCommand = e.Parameter as ICacheCommand;
+            if( cacheCommand != null )
             {
                 // Enabled only for auto or manual start statuses; otherwise CanExecute stays
                 // false.
-                if( ICC.Status == ServiceStatus.AutoStart || ICC.Status == ServiceStatus.ManualStart )
+                if( cacheCommand.Status == ServiceStatus.AutoStart || cacheCommand.Status == ServiceStatus.ManualStart )
                 {
                     e.CanExecute = true;
                 }

@@ -27,10 +27,10 @@ namespace MDCAdminTool.Commands
             // anything else is ignored.
             if( cluster == null )
             {
-                GroupBase rGB = e.Parameter as GroupBase;
-                if( rGB != null )
+                GroupBase group = e.Parameter as GroupBase;
+                if( group != null )
                 {
-                    cluster = rGB.Cluster;
+                    cluster = group.Cluster;
                 }
                 else
                 {
@@ -52,12 +52,12 @@ namespace MDCAdminTool.Commands
 
         protected override void OnCanExecute( object sender, CanExecuteRoutedEventArgs e )
         {
-            ICacheCommand ICC = e.Parameter as ICacheCommand;
-            if( ICC != null )
+            ICacheCommand cacheCommand = e.Parameter as ICacheCommand;
+            if( cacheCommand != null )
             {
                 // CanExecute is left false for any other status or a non-command parameter, which
                 // keeps the command disabled.
-                if( ICC.Status == ServiceStatus.AutoStart || ICC.Status == ServiceStatus.ManualStart )
+                if( cacheCommand.Status == ServiceStatus.AutoStart || cacheCommand.Status == ServiceStatus.ManualStart )
                 {
                     e.CanExecute = true;
                 }

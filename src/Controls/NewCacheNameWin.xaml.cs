@@ -27,7 +27,7 @@ namespace MDCAdminTool.Controls
         }
         #endregion
 
-        #region: Events
+        #region Events
         private void Newbtn_Click(object sender, RoutedEventArgs e)
         {
             try
