@@ -174,7 +174,7 @@ namespace MDCAdminTool
 
             // Posts to the list's dispatcher in call order, so entries may appear after this
             // method returns.
-            Output.Dispatcher.BeginInvoke((Action)(() => Log(obj)), new object[0]);
+            Output.Dispatcher.BeginInvoke((Action)(() => Log(obj)));
 
         }
 

@@ -185,7 +185,7 @@ namespace MDCAdminTool
                 {"LowWM",this.LowWm}
             };
 
-            Collection<PSObject> result = Invoke("Set-CacheConfig", commands);
+            Invoke("Set-CacheConfig", commands);
             UpdateStatus();
         }
 
@@ -246,7 +246,7 @@ namespace MDCAdminTool
         /// </summary>
         public override void Add(MdcCache cache)
         {
-            var results = Invoke("New-Cache", InitNewCacheParam(cache));
+            Invoke("New-Cache", InitNewCacheParam(cache));
             GetCacheNames(); // Get-Cache
         }
 
@@ -273,7 +273,7 @@ namespace MDCAdminTool
         public override void Remove(CacheEntityBase item)
         {
             var commands = new Dictionary<string, object> { { "CacheName", item.Name } };
-            Collection<PSObject> results = Invoke("Remove-Cache", commands);
+            Invoke("Remove-Cache", commands);
             LoadChildren();
         }
 

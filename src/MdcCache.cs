@@ -165,8 +165,7 @@ namespace MDCAdminTool
             }
             else
             {
-                Collection<CacheRegion> regions = GetRegionResult(result);
-                this.CacheRegions = regions;
+                this.CacheRegions = GetRegionResult(result);
             }
         }
 
@@ -267,7 +266,7 @@ namespace MDCAdminTool
                 {"NotExpirable",this.NotExpirable}
             };
 
-            Collection<PSObject> result = Invoke("Set-CacheConfig", commands);
+            Invoke("Set-CacheConfig", commands);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace MDCAdminTool
             try
             {
                 RunspaceConfiguration runspaceConfiguration = RunspaceConfiguration.Create();
-                PSSnapInInfo info = runspaceConfiguration.AddPSSnapIn("Microsoft.Data.Caching.Commands", out snapInException);
+                runspaceConfiguration.AddPSSnapIn("Microsoft.Data.Caching.Commands", out snapInException);
                 RunSpace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
                 RunSpace.Open();
                 IsRunSpaceOpen = true;

@@ -58,9 +58,7 @@ namespace MDCAdminTool
             {
                 string[] words = this.CommandName.Split('-');
                 string key = string.Format("{0}{1}", words[0], words[1]);
-                string toolTip = Properties.CommandTooltip.ResourceManager.GetString(key, Properties.CommandTooltip.Culture);
-
-                return toolTip;
+                return Properties.CommandTooltip.ResourceManager.GetString(key, Properties.CommandTooltip.Culture);
             }
         }
 

@@ -61,13 +61,6 @@ namespace System.Management.Automation
         public PSSnapInException(string message) : base(message) { }
     }
 
-    public class PSSnapInInfo
-    {
-        internal PSSnapInInfo(string name) { Name = name; }
-
-        public string Name { get; }
-    }
-
     /// <summary>What a snap-in offers to a runspace: a set of named commands.</summary>
     internal interface ISnapIn
     {
@@ -91,7 +84,7 @@ namespace System.Management.Automation.Runspaces
         public static RunspaceConfiguration Create() => new RunspaceConfiguration();
 
         /// <summary>Throws when the snap-in is not installed; warning stays null otherwise.</summary>
-        public PSSnapInInfo AddPSSnapIn(string name, out PSSnapInException warning)
+        public void AddPSSnapIn(string name, out PSSnapInException warning)
         {
             warning = null;
             ISnapIn snapIn = Array.Find(Installed, s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -101,7 +94,6 @@ namespace System.Management.Automation.Runspaces
                     "The Windows PowerShell snap-in '{0}' is not installed on this machine.", name));
             }
             if (!SnapIns.Contains(snapIn)) SnapIns.Add(snapIn);
-            return new PSSnapInInfo(snapIn.Name);
         }
     }
 
